@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+using System.Runtime.CompilerServices;
+
+namespace MelreVel
+{
+   public enum FileRights { ReadAndExecute, ChangePermission, FullControl };
+}

@@ -1,0 +1,7 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+
+
+namespace Tally {
+    public enum LogTag { INFO, ERROR, WARNING };
+}
