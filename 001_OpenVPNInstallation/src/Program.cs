@@ -38,6 +38,10 @@ namespace OpenVPNInstallation
         {
 
             ProgramPath = "";
+            SettingsDirectory = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "pelvatec");
+
+            ovpnconfigpath = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "pure_ovpn");
+
             if (args.Length > 1)
             {
                 ProgramPath = args[1];
@@ -49,10 +53,6 @@ namespace OpenVPNInstallation
                 Log(args[0]);
                 try
                 {
-                    SettingsDirectory = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "pelvatec");
-
-                    ovpnconfigpath = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "pure_ovpn");
-
                     Log("SettingsDirectory: " + SettingsDirectory);
                     string json = File.ReadAllText(Path.Combine(SettingsDirectory, "local_preferences.json"));
                     Log("Getting Json");

@@ -1,0 +1,29 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests
+{
+    // Runs the programs as the README starts them, with the stand-ins of stubs/bin first on PATH.
+    static class Stubs
+    {
+        public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string State = Path.Combine(Path.GetTempPath(), "stub-state-tests");
+
+        static Stubs()
+        {
+            Environment.SetEnvironmentVariable("STUB_STATE", State);
+            Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Dir, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
+        }
+
+        public static void Run(string file, string args, string workingDirectory)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = workingDirectory, UseShellExecute = false }))
+                process.WaitForExit();
+        }
+
+        public static void Mono(string exe, string args, string workingDirectory) =>
+            Run("mono", "\"" + Path.Combine(Dir, exe) + "\" " + args, workingDirectory);
+    }
+}
