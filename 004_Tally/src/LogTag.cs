@@ -3,5 +3,7 @@ using System.Runtime.CompilerServices;
 
 
 namespace Tally {
-    public enum LogTag { INFO, ERROR, WARNING };
+    public enum LogTag { INFO, ERROR, WARNING, CRASH, Debug, KillVPN };
+
+    public enum eLogState { eLogOnly };
 }

@@ -92,6 +92,11 @@ namespace Tally
             }
         }
 
+        public static void Log(string LogMessage, eLogState logState)
+        {
+            Log(LogMessage);
+        }
+
         public static bool IsDebugLog { get { return true; } }
 
         public static void Log(Exception exception, LogTag TAG = LogTag.ERROR, bool reportError = true, string origin = "PelvaTec", bool isForcedLog= false)
