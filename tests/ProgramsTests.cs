@@ -62,10 +62,7 @@ namespace Tests
         [Fact]
         public void KillsTheRunningProgramAndStartsItFromItsFolder()
         {
-            var app = Path.Combine(Stubs.Dir, "demoapp");
-            File.WriteAllText(app + ".c", "#include <unistd.h>\nint main(void){for(;;)pause();}\n");
-            Stubs.Run("cc", "-o \"" + app + "\" \"" + app + ".c\"", Stubs.Dir);
-            var running = Process.Start(app);
+            var running = Process.Start(Stubs.LongRunning("demoapp"));
 
             Stubs.Mono("RestartApplication.exe", "demoapp", "/");
 

@@ -12,6 +12,8 @@ namespace Tests
 
         static Stubs()
         {
+            if (Directory.Exists(State))
+                Directory.Delete(State, true);
             Environment.SetEnvironmentVariable("STUB_STATE", State);
             Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Dir, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
@@ -21,6 +23,15 @@ namespace Tests
         {
             using (var process = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = workingDirectory, UseShellExecute = false }))
                 process.WaitForExit();
+        }
+
+        /// <summary>Builds a program of that name in the test folder that runs until it is killed.</summary>
+        public static string LongRunning(string name)
+        {
+            var app = Path.Combine(Dir, name);
+            File.WriteAllText(app + ".c", "#include <unistd.h>\nint main(void){for(;;)pause();}\n");
+            Run("cc", "-o \"" + app + "\" \"" + app + ".c\"", Dir);
+            return app;
         }
 
         public static void Mono(string exe, string args, string workingDirectory) =>

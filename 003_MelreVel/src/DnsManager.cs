@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Tally;
 using System.Linq;
 using System.Net.NetworkInformation;
 using Microsoft.Win32;

@@ -7,7 +7,7 @@ using System.Net.NetworkInformation;
 
 namespace MelreVel
 {
-    public static class RouteHelper
+    public static partial class RouteHelper
     {
         public static List<BaseRouteModel> GetIPv4Routes() => RouteCore(IPAddressFamily.IPv4.Parse().ToList());
 

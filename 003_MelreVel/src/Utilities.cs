@@ -435,16 +435,16 @@ namespace MelreVel
 
                     if (result.Length > 0)
                     {
+                        process.WaitForExit();
                         exitCode = process.ExitCode;
                         string[] ssize = result.Split('\n');
 
                         foreach (string s in ssize)
                             oResponseResult.Add(s);
-
-                        process.Close();
                     }
                 }
                 process.WaitForExit();
+                process.Close();
             }
             catch (Exception ex)
             {

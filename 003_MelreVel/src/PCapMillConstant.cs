@@ -1,0 +1,7 @@
+namespace MelreVel
+{
+    public static class PCapMillConstant
+    {
+        public const string extensionFolderPath = @"\PCapMill";
+    }
+}
