@@ -6,6 +6,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Net.NetworkInformation;
 using Tally;
@@ -24,10 +25,11 @@ namespace DnsLeakProtector
         {
             get
             {
-                return IntPtr.Zero;
+                return appPointer;
             }
             set
             {
+                appPointer = value;
             }
         }
         /// <summary>
@@ -48,34 +50,42 @@ namespace DnsLeakProtector
 
         public static void Initialize()
         {
+            AppPointer = PacketFilterCreate();
         }
 
         public static void StartDNSLeakProtection()
         {
+            foreach (NetworkInterface adapter in GetNetwork().Where(item => item.IsValidAdapter()))
+            {
+                uint result = StartDNSLeakProtection(AppPointer, adapter.Name, string.Join(",", GetDnsServers(adapter)));
+                Logger.Log("DNS leak protection on " + adapter.Name + ": " + result);
+            }
         }
 
         public static void StopDNSLeakProtection()
         {
+            Logger.Log("DNS leak protection stopped: " + StopDNSLeakProtection(AppPointer));
         }
 
         public static string GetAdapterDNS()
         {
-            return null;
+            return string.Join(",", GetNetwork().Where(item => item.IsValidAdapter()).SelectMany(GetDnsServers));
         }
 
         private static List<NetworkInterface> GetNetwork()
         {
-            return null;
+            return NetworkInterface.GetAllNetworkInterfaces().ToList();
         }
 
         private static bool IsValidAdapter(this object adapter)
         {
-            return true;
+            return adapter is NetworkInterface item && item.OperationalStatus == OperationalStatus.Up &&
+                (item.NetworkInterfaceType == NetworkInterfaceType.Ethernet || item.NetworkInterfaceType == NetworkInterfaceType.Wireless80211);
         }
 
         private static List<string> GetDnsServers(object adapter)
         {
-            return null;
+            return ((NetworkInterface)adapter).GetIPProperties().DnsAddresses.Select(address => address.ToString()).ToList();
         }
         static Protector()
         {

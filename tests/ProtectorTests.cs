@@ -1,0 +1,29 @@
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using DnsLeakProtector;
+using Xunit;
+
+namespace Tests
+{
+    public class ProtectorTests
+    {
+        [Fact]
+        public void ProtectsTheValidAdaptersDnsThroughThePacketFilterUntilStopped()
+        {
+            var state = Path.Combine(Stubs.State, "dns-leak");
+            var adapter = NetworkInterface.GetAllNetworkInterfaces().Single(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType == NetworkInterfaceType.Ethernet);
+            var dns = string.Join(",", adapter.GetIPProperties().DnsAddresses);
+
+            Protector.Initialize();
+            Assert.NotEqual(System.IntPtr.Zero, Protector.AppPointer);
+            Assert.Equal(dns, Protector.GetAdapterDNS());
+
+            Protector.StartDNSLeakProtection();
+            Assert.Equal(adapter.Name + " " + dns, File.ReadAllText(state).Trim());
+
+            Protector.StopDNSLeakProtection();
+            Assert.False(File.Exists(state));
+        }
+    }
+}
