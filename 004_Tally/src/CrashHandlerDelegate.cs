@@ -6,7 +6,7 @@ namespace Tally
     {
         public static void HandleCrashException(object sender, UnhandledExceptionEventArgs e)
         {
-            HockeyAppHelper.SendCrash(e.ExceptionObject as Exception ?? new Exception(Convert.ToString(e.ExceptionObject)));
+            HockeyAppHelper.SendCrash((Exception)e.ExceptionObject);
         }
     }
 }
