@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using MelreVel;
 using Microsoft.Win32;
@@ -18,7 +17,7 @@ namespace Tests
 
         static string Netsh(string file) => File.ReadAllText(Path.Combine(Stubs.State, "netsh", file)).Trim();
 
-        static string Adapter => NetworkInterface.GetAllNetworkInterfaces().First(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType == NetworkInterfaceType.Ethernet).Name;
+        static string Adapter => Stubs.Adapter.Name;
 
         [Fact]
         public void SetAllDnsThenRevertAllDnsShowingTheStatus()

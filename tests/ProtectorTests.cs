@@ -1,6 +1,4 @@
 using System.IO;
-using System.Linq;
-using System.Net.NetworkInformation;
 using DnsLeakProtector;
 using Xunit;
 
@@ -12,7 +10,7 @@ namespace Tests
         public void ProtectsTheValidAdaptersDnsThroughThePacketFilterUntilStopped()
         {
             var state = Path.Combine(Stubs.State, "dns-leak");
-            var adapter = NetworkInterface.GetAllNetworkInterfaces().Single(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType == NetworkInterfaceType.Ethernet);
+            var adapter = Stubs.Adapter;
             var dns = string.Join(",", adapter.GetIPProperties().DnsAddresses);
 
             Protector.Initialize();

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
 
 namespace Tests
 {
@@ -18,6 +20,9 @@ namespace Tests
             Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Dir, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
         }
+
+        /// <summary>This machine's active Ethernet adapter, the one the DNS jobs act on.</summary>
+        public static NetworkInterface Adapter => NetworkInterface.GetAllNetworkInterfaces().First(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType == NetworkInterfaceType.Ethernet);
 
         public static void Run(string file, string args, string workingDirectory)
         {
