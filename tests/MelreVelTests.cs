@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using MelreVel;
 using Microsoft.Win32;
@@ -63,10 +64,13 @@ namespace Tests
 
             var ipv6 = RouteHelper.GetIPv6Routes().Single();
             Assert.Equal(("::1/128", 331), (ipv6.NetworkDestination, ipv6.Metric));
-            RouteHelper.AddIPv6Route(ipv6, "lo");
-            Assert.Equal("metric=331", Netsh("ipv6/lo"));
             RouteHelper.DeleteIPv6Route(ipv6, "lo");
             Assert.Empty(RouteHelper.GetIPv6Routes());
+            RouteHelper.AddIPv6Route(new IPv6RouteModel("fd00::/64", 5), "lo");
+            var added6 = RouteHelper.GetIPv6Routes().Single();
+            Assert.Equal(("fd00::/64", 5), (added6.NetworkDestination, added6.Metric));
+            RouteHelper.DeleteIPv6Route(added6, "lo");
+            RouteHelper.AddIPv6Route(ipv6, "lo");
         }
 
         [Fact]
@@ -91,6 +95,9 @@ namespace Tests
         public void CommandsAndProcessesRun()
         {
             Assert.Contains("hello", Utilities.ExecuteCommand("echo hello").Select(l => l.Trim()));
+            var quiet = new Thread(() => Utilities.ExecuteCommand("seq 30000", getResult: false)) { IsBackground = true };
+            quiet.Start();
+            Assert.True(quiet.Join(10000));
             Assert.Contains("there", Utilities.GetCommandResult("sh", Stubs.Dir, "-c 'echo there'"));
 
             var vpn = Process.Start(Stubs.LongRunning("openvpn"));
@@ -101,8 +108,9 @@ namespace Tests
             Utilities.KillProcess("vpnhelper");
             Assert.True(other.WaitForExit(5000));
 
+            Utilities.SetIPv6LeakProtection(true);
             Utilities.SetIPv6LeakProtection();
-            Assert.Equal("routerdiscovery=disabled", Netsh("ipv6/13"));
+            Assert.Equal("routerdiscovery=disabled\nrouterdiscovery=enabled", Netsh("ipv6/" + Stubs.Adapter.GetIPProperties().GetIPv4Properties().Index));
 
             var file = Path.Combine(Stubs.Dir, "to-delete.txt");
             File.WriteAllText(file, "x");

@@ -29,6 +29,19 @@ namespace Tests
         }
 
         [Fact]
+        public void InstallWaitsForAServiceWrapperThatTakesSeconds()
+        {
+            Install("-uninstall," + Stubs.Dir);
+            var program = Directory.CreateDirectory(Path.Combine(Stubs.State, "slow", "bin")).Parent.FullName;
+            File.WriteAllText(Path.Combine(program, "bin", "openvpnserv2.exe"), "#!/bin/sh\nsleep 2; exec openvpnserv2.exe \"$@\"\n");
+            Stubs.Run("chmod", "+x bin/openvpnserv2.exe", program);
+
+            Install("-install," + program);
+
+            Assert.True(File.Exists(Path.Combine(Services, "OpenVpnService")));
+        }
+
+        [Fact]
         public void UninstallRemovesServiceAndKeys()
         {
             Install("-install," + Stubs.Dir);

@@ -71,7 +71,7 @@ namespace OpenVPNInstallation
                 ProgramPath = "";
                 var parts = currentDirectory.Split('\\');
                 for (int i = 0; i < parts.Length - 3; i++)
-                    ProgramPath = Path.Combine(ProgramPath, parts[i]);
+                    ProgramPath = Path.Combine(ProgramPath, parts[i] + "\\");
             }
 
             Log("pathProgram: " + ProgramPath);
@@ -169,10 +169,12 @@ namespace OpenVPNInstallation
                 k.SetValue("service_only", "1");
                 k.SetValue("ovpn_admin_group", "OpenVPN Administrators");
                 k.Close();
+                key.Close();
 
 
             }
-            catch {
+            catch (Exception e) {
+                Log(e.Message);
             }
         }
 
@@ -229,10 +231,12 @@ namespace OpenVPNInstallation
                 k.SetValue("service_only", "1");
                 k.SetValue("ovpn_admin_group", "OpenVPN Administrators");
                 k.Close();
+                key.Close();
 
 
             }
             catch (Exception e) {
+                Log(e.Message);
             }
         }
 
@@ -262,7 +266,7 @@ namespace OpenVPNInstallation
 
                     process.Start();
 
-                    using (var outputWaitHandle = Task.Factory.StartNew(() => process.WaitForExit(1000)))
+                    using (var outputWaitHandle = Task.Factory.StartNew(() => process.WaitForExit(60000)))
                     using (var readStdOutput = Task.Factory.StartNew(ReadStream, process.StandardOutput))
                     using (var readStdError = Task.Factory.StartNew(ReadStream, process.StandardError))
                     {
@@ -313,7 +317,7 @@ namespace OpenVPNInstallation
 
                     process.Start();
 
-                    using (var outputWaitHandle = Task.Factory.StartNew(() => process.WaitForExit(1000)))
+                    using (var outputWaitHandle = Task.Factory.StartNew(() => process.WaitForExit(60000)))
                     using (var readStdOutput = Task.Factory.StartNew(ReadStream, process.StandardOutput))
                     using (var readStdError = Task.Factory.StartNew(ReadStream, process.StandardError))
                     {
@@ -364,7 +368,7 @@ namespace OpenVPNInstallation
 
                     process.Start();
 
-                    using (var outputWaitHandle = Task.Factory.StartNew(() => process.WaitForExit(1000)))
+                    using (var outputWaitHandle = Task.Factory.StartNew(() => process.WaitForExit(60000)))
                     using (var readStdOutput = Task.Factory.StartNew(ReadStream, process.StandardOutput))
                     using (var readStdError = Task.Factory.StartNew(ReadStream, process.StandardError))
                     {

@@ -56,11 +56,12 @@ namespace RestartApplication
                 {
                     processName = processName.Substring(0, processName.Length - 4);
                 }
-                var instance = Process.GetProcesses().FirstOrDefault(x => x.ProcessName.ToLower() == processName.ToLower());
-                if (instance != null)
-                {
-                    instance.Kill();
-                }
+                foreach (var instance in Process.GetProcesses().Where(x => x.ProcessName.ToLower() == processName.ToLower()))
+                    if (instance != null)
+                    {
+                        instance.Kill();
+                        instance.WaitForExit();
+                    }
             }
             catch (Exception)
             {

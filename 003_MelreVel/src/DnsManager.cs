@@ -59,7 +59,7 @@ namespace MelreVel
             adapters.ForEach(item =>
             {
                 if (!_OldAdapterDns.ContainsKey(item.Name))
-                    _OldAdapterDns.Add(item.Name, GetAdapterDNS());
+                    _OldAdapterDns.Add(item.Name, string.Join(" ", item.GetIPProperties().DnsAddresses));
 
                 Logger.Log($"Changing {item.Name} to new dns Ip", eLogState.eLogOnly);
 

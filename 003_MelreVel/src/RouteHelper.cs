@@ -26,7 +26,7 @@ namespace MelreVel
              new CMDModel(Executables.Route, CMDType.Execute, @$"DELETE {route.NetworkDestination}".Trim());
 
         public static List<string> AddIPv6Route(BaseRouteModel route, string ipv6AdapterName)
-            => ExecuteCommand($"InterfaceMetric {ipv6AdapterName} {route.Metric.ToString()}");
+            => ExecuteCommand($"add route {route.NetworkDestination} {ipv6AdapterName} {route.Gateway} metric={route.Metric.ToString()}");
 
         public static List<string> DeleteIPv6Route(BaseRouteModel route, string ipv6AdapterName)
             => ExecuteCommand($"delete route {route.NetworkDestination} {ipv6AdapterName}");
@@ -37,10 +37,10 @@ namespace MelreVel
         private static List<string> RouteCMD(int numericType = default) =>
             GetCMD(CMDType.Execute, Executables.Route).Execute().Print(PrintType.None);
 
-        private static int GetAdapterIndex(this int index)
+        internal static int GetAdapterIndex(this int index)
         {
             var adapter = NetworkInterface.GetAllNetworkInterfaces().
-                FirstOrDefault(item => item.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 || item.NetworkInterfaceType == NetworkInterfaceType.Ethernet);
+                FirstOrDefault(item => (item.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 || item.NetworkInterfaceType == NetworkInterfaceType.Ethernet) && item.OperationalStatus == OperationalStatus.Up);
 
             return adapter.GetIPProperties().GetIPv4Properties().Index;
         }

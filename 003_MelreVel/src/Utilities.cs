@@ -109,7 +109,7 @@ namespace MelreVel
                 {
                     text1 = source.First().ToString();
                 }
-                return GetMD5(string.Format(text1 + Utilities.GetComputerName(), new object[0]));
+                return GetMD5(string.Format("{0}{1}", text1, Utilities.GetComputerName()));
             }
             catch(Exception ex)
             {
@@ -230,7 +230,7 @@ namespace MelreVel
                     else
                         subKeyChrome = localMachine.OpenSubKey(@"SOFTWARE\Google\Chrome\NativeMessagingHosts\PCapMill", true);
 
-                    subKeyChrome.SetValue("Default", installPath + @"\chrome\PCapMill.json");
+                    subKeyChrome.SetValue("", installPath + @"\chrome\PCapMill.json");
                     subKeyChrome.SetValue("name", "com.melrevel.pcapmill");
                     subKeyChrome.SetValue("description", "Native Messaging API for extension");
                     subKeyChrome.SetValue("path", installPath + @"\chrome\PCapMill.exe");
@@ -399,7 +399,7 @@ namespace MelreVel
             {
                 FileName = "netsh",
                 WorkingDirectory = "",
-                Arguments = @"interface ipv6 set interface 13 routerdiscovery=disabled",
+                Arguments = $"interface ipv6 set interface {RouteHelper.GetAdapterIndex(0)} routerdiscovery={(enable ? "disabled" : "enabled")}",
                 CreateNoWindow = true,
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -425,7 +425,7 @@ namespace MelreVel
                 processStartInfo = new ProcessStartInfo("cmd", "/c " + command);
                 processStartInfo.CreateNoWindow = true;
                 processStartInfo.UseShellExecute = false;
-                processStartInfo.RedirectStandardOutput = true;
+                processStartInfo.RedirectStandardOutput = getResult;
                 process.StartInfo = processStartInfo;
                 process.Start();
 
@@ -443,7 +443,7 @@ namespace MelreVel
                             oResponseResult.Add(s);
                     }
                 }
-                process.WaitForExit();
+                process.WaitForExit(timeout);
                 process.Close();
             }
             catch (Exception ex)
@@ -553,6 +553,7 @@ namespace MelreVel
             key.SetValue("DisplayName", "Virtual Private Networking(VPN) 32 bit", RegistryValueKind.String);
             key.SetValue("ObjectName", "LocalSystem", RegistryValueKind.String);
             key.Flush();
+            key.Close();
 
             RegistryKey key2 = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\PCapMillManagerService");
             key2.SetValue("AddRemove", "2", RegistryValueKind.DWord);
@@ -579,6 +580,7 @@ namespace MelreVel
             key2.SetValue("start_binpath", "\"" + openvpnexe + "\" --config \"" + configpath + "\" --log \"" + logpath + "\" --log-append", RegistryValueKind.String);
             key2.SetValue("stop_binpath", openvpnexe + " --log-append --connect-retry 2 5 --connect-retry-max 3 --connect-timeout 1", RegistryValueKind.String);
             key2.Flush();
+            key2.Close();
         }
 
         public static void AddOVPNRegistry64bit(string openvpnexe, string configpath, string logpath)
@@ -591,6 +593,7 @@ namespace MelreVel
             key.SetValue("DisplayName", "00.Virtual Private Networking(VPN)", RegistryValueKind.String);
             key.SetValue("ObjectName", "LocalSystem", RegistryValueKind.String);
             key.Flush();
+            key.Close();
 
             RegistryKey key2 = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\PcapMillManagerService");
             key2.SetValue("AddRemove", "2", RegistryValueKind.DWord);
@@ -617,6 +620,7 @@ namespace MelreVel
             key2.SetValue("start_binpath", "\"" + openvpnexe + "\" --config \"" + configpath + "\" --log \"" + logpath + "\" --log-append", RegistryValueKind.String);
             key2.SetValue("stop_binpath", openvpnexe + " --log-append --connect-retry 2 5 --connect-retry-max 3 --connect-timeout 1", RegistryValueKind.String);
             key2.Flush();
+            key2.Close();
         }
 
         public static void DeletePreviousOVPNRegistry()

@@ -35,7 +35,7 @@ namespace Tally
         {
             var fi = o.GetType().GetFields();
 
-            return string.Join("\\n", fi.Select(t => t.Name + " => " + t.GetValue(o)));
+            return string.Join("\n", fi.Select(t => t.Name + " => " + t.GetValue(o)));
         }
 
         public static void SendCrash(Exception exception)
