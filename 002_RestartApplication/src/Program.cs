@@ -57,11 +57,10 @@ namespace RestartApplication
                     processName = processName.Substring(0, processName.Length - 4);
                 }
                 foreach (var instance in Process.GetProcesses().Where(x => x.ProcessName.ToLower() == processName.ToLower()))
-                    if (instance != null)
-                    {
-                        instance.Kill();
-                        instance.WaitForExit();
-                    }
+                {
+                    instance.Kill();
+                    instance.WaitForExit();
+                }
             }
             catch (Exception)
             {

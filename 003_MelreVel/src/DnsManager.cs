@@ -94,7 +94,7 @@ namespace MelreVel
             return dnsList;
         }
 
-        private static List<NetworkInterface> GetNetworkAdapters()
+        internal static List<NetworkInterface> GetNetworkAdapters()
         {
             NetworkInterface[] interfaces = NetworkInterface.GetAllNetworkInterfaces();
 

@@ -39,8 +39,7 @@ namespace MelreVel
 
         internal static int GetAdapterIndex(this int index)
         {
-            var adapter = NetworkInterface.GetAllNetworkInterfaces().
-                FirstOrDefault(item => (item.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 || item.NetworkInterfaceType == NetworkInterfaceType.Ethernet) && item.OperationalStatus == OperationalStatus.Up);
+            var adapter = DnsManager.GetNetworkAdapters().FirstOrDefault();
 
             return adapter.GetIPProperties().GetIPv4Properties().Index;
         }
