@@ -5,6 +5,6 @@ namespace Tally
     /// </summary>
     public static class AppBootStrapper
     {
-        public static string VkqsMwta;
+        public static string BeginPoint;
     }
 }

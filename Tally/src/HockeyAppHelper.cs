@@ -53,7 +53,7 @@ namespace Tally
                 Username = _username,
                 StackTrace = exception.ToString() + ", InnerException: " + ((exception.InnerException == null) ? " None" : DescribeFields(exception.InnerException))
             };
-            crash.BeginPoint = !string.IsNullOrWhiteSpace(AppBootStrapper.VkqsMwta) ? AppBootStrapper.VkqsMwta : "STARTUP CRASH!";
+            crash.BeginPoint = !string.IsNullOrWhiteSpace(AppBootStrapper.BeginPoint) ? AppBootStrapper.BeginPoint : "STARTUP CRASH!";
 
             Logger.Log(crash.BeginPoint, LogTag.INFO);
             Logger.Log(exception, LogTag.CRASH, false);

@@ -12,7 +12,7 @@ class Program
         Console.WriteLine("Logged to " + Logger.LogPath);
 
         HockeyAppHelper.Configure(AppDomain.CurrentDomain, "1.0.0", "tally-example", "TallyExample", Environment.UserName);
-        AppBootStrapper.VkqsMwta = "Example.Main";
+        AppBootStrapper.BeginPoint = "Example.Main";
         try
         {
             throw new InvalidOperationException("Example failure");
