@@ -21,7 +21,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Dir, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
         }
 
-        /// <summary>This machine's active Ethernet adapter, the one the DNS jobs act on.</summary>
+        /// <summary>This machine's active Ethernet adapter, the one the DNS helpers act on.</summary>
         public static NetworkInterface Adapter => NetworkInterface.GetAllNetworkInterfaces().First(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType == NetworkInterfaceType.Ethernet);
 
         public static void Run(string file, string args, string workingDirectory)

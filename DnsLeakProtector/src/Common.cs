@@ -24,7 +24,7 @@ namespace DnsLeakProtector
             // Drops the trailing separator, splits on backslashes and keeps the last piece; for
             // example "C:\Apps\Tool\" becomes "C:\Apps\Tool" and then yields "Tool", and an empty
             // base directory would make Substring throw.
-            ExeName = (string)AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.Length - 1).Split('\\')[AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.Length - 1).Split('\\').Length - 1];
+            ExeName = AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.Length - 1).Split('\\')[AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.Length - 1).Split('\\').Length - 1];
         }
     }
 }

@@ -36,7 +36,7 @@ namespace MelreVel
             {
                 if (_OldAdapterDns.ContainsKey(item.Name))
                 {
-                    var ipOld = _OldAdapterDns[item.Name].ToString();
+                    var ipOld = _OldAdapterDns[item.Name];
 
                     if (ipOld.IsNullOrEmpty())
                         ipOld = "{Empty/DHCP}";

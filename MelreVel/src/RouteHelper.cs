@@ -26,7 +26,7 @@ namespace MelreVel
              new CMDModel(Executables.Route, CMDType.Execute, @$"DELETE {route.NetworkDestination}".Trim());
 
         public static List<string> AddIPv6Route(BaseRouteModel route, string ipv6AdapterName)
-            => ExecuteCommand($"add route {route.NetworkDestination} {ipv6AdapterName} {route.Gateway} metric={route.Metric.ToString()}");
+            => ExecuteCommand($"add route {route.NetworkDestination} {ipv6AdapterName} {route.Gateway} metric={route.Metric}");
 
         public static List<string> DeleteIPv6Route(BaseRouteModel route, string ipv6AdapterName)
             => ExecuteCommand($"delete route {route.NetworkDestination} {ipv6AdapterName}");

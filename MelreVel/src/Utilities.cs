@@ -418,7 +418,6 @@ namespace MelreVel
 
             try
             {
-                int exitCode;
                 ProcessStartInfo processStartInfo;
                 Process process = new Process();
 
@@ -436,10 +435,9 @@ namespace MelreVel
                     if (result.Length > 0)
                     {
                         process.WaitForExit();
-                        exitCode = process.ExitCode;
-                        string[] ssize = result.Split('\n');
+                        string[] lines = result.Split('\n');
 
-                        foreach (string s in ssize)
+                        foreach (string s in lines)
                             oResponseResult.Add(s);
                     }
                 }
@@ -520,18 +518,13 @@ namespace MelreVel
         public static List<string> ResolveDNS(string dns)
         {
             List<string> result = new List<string>();
-            string[] ipList;
 
             try
             {
                 IPHostEntry ipHost = Dns.GetHostEntry(dns);
-                ipList = new string[ipHost.AddressList.Length];
-
-                int index = 0;
 
                 foreach (IPAddress addr in ipHost.AddressList)
                 {
-                    ipList[index++] = addr.ToString();
                     result.Add(addr.ToString());
                 }
             }

@@ -244,13 +244,9 @@ namespace OpenVPNInstallation
         {
             try
             {
-                int exitCode = -1;
                 var subinacl = Path.Combine(Environment.CurrentDirectory, "bin\\subinacl.exe");
 
                 Log("SubInAcl: " + subinacl);
-
-                string output = string.Empty;
-                string error = string.Empty;
 
                 string Arguments = "/SERVICE \"OpenVpnService\" /GRANT=everyone=LQSETOPIU";
 
@@ -281,10 +277,6 @@ namespace OpenVPNInstallation
                         {
                             throw new TimeoutException("Process wait timeout expired");
                         }
-
-                        exitCode = process.ExitCode;
-                        output = readStdOutput.Result;
-                        error = readStdError.Result;
                     }
                 }
 
@@ -299,12 +291,7 @@ namespace OpenVPNInstallation
         {
             try
             {
-                int exitCode = -1;
-
                 Log("InstallOpenVPNService: " + InstallOpenVPNService);
-
-                string output = string.Empty;
-                string error = string.Empty;
 
                 using (var process = new Process())
                 {
@@ -332,10 +319,6 @@ namespace OpenVPNInstallation
                         {
                             throw new TimeoutException("Process wait timeout expired");
                         }
-
-                        exitCode = process.ExitCode;
-                        output = readStdOutput.Result;
-                        error = readStdError.Result;
                     }
                 }
 
@@ -350,12 +333,7 @@ namespace OpenVPNInstallation
         {
             try
             {
-                int exitCode = -1;
-
                 Log("InstallOpenVPNService: " + InstallOpenVPNService);
-
-                string output = string.Empty;
-                string error = string.Empty;
 
                 using (var process = new Process())
                 {
@@ -383,10 +361,6 @@ namespace OpenVPNInstallation
                         {
                             throw new TimeoutException("Process wait timeout expired");
                         }
-
-                        exitCode = process.ExitCode;
-                        output = readStdOutput.Result;
-                        error = readStdError.Result;
                     }
                 }
 

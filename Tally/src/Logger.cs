@@ -18,9 +18,7 @@ namespace Tally
                     Directory.CreateDirectory(logFolderLocation);
                 }
 
-                string LogFilePath = Path.Combine(logFolderLocation, "log.log");
-
-                return LogFilePath;
+                return Path.Combine(logFolderLocation, "log.log");
             }
         }
 

@@ -1,4 +1,4 @@
-// A caller of MelreVel's jobs: DNS, routes, registry, commands and addresses.
+// A caller of MelreVel's helpers: DNS, routes, registry, commands and addresses.
 using System;
 using System.Collections.Generic;
 using MelreVel;
