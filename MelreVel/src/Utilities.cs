@@ -434,7 +434,6 @@ namespace MelreVel
 
                     if (result.Length > 0)
                     {
-                        process.WaitForExit();
                         string[] lines = result.Split('\n');
 
                         foreach (string s in lines)
